@@ -1,4 +1,4 @@
-MCS = mcs -sdk:4.8 -r:System.Windows.Forms -r:System.Drawing -r:System.Management -r:System.Web -r:System.Web.Extensions -r:System.IO.Compression -r:System.Configuration
+MCS = mcs -sdk:4.8 -r:System.Windows.Forms -r:System.Drawing -r:System.Web.Extensions -r:System.Configuration
 SRC = $(wildcard src/*.cs)
 
 bin/SelviNo_Setup.exe: $(SRC) src/App.config

@@ -1,12 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using System.CodeDom.Compiler;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Security.Cryptography;
-using System.Web;
-using System.Web.Script.Serialization;
-using Microsoft.CSharp;
 
 /// <summary>
 /// Plain property bag with no validation; strings stay null and Available stays false until

@@ -1,13 +1,9 @@
 using System;
-using System.IO.Compression;
-using System.Web.Script.Serialization;
 using System.Windows.Forms;
-using System.Security.Principal;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using System.Collections.Generic;
-using System.Management;
 
 #pragma warning disable 0169, 0219, 0618, 0649, 0693, 1591
 
