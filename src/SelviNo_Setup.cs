@@ -7,7 +7,6 @@ using System.Collections.Generic;
 
 #pragma warning disable 0169, 0219, 0618, 0649, 0693, 1591
 
-#region InstallerForm.Core
 public partial class InstallerForm : Form
 {
     private sealed class PanelPainter
@@ -228,4 +227,3 @@ public enum DialogTone : int
     Warning = 1,
     Error = 2,
 }
-#endregion
