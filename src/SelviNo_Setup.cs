@@ -221,7 +221,7 @@ internal class ConfigCache
     internal static Dictionary<string, int> Entries;
 }
 
-public enum DialogTone : int
+public enum DialogTone
 {
     Info = 0,
     Warning = 1,
